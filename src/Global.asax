@@ -1,0 +1,1 @@
+<%@ Application Inherits="BrinoTra.MvcApplication" Language="C#" %>
