@@ -339,7 +339,8 @@ namespace BrinoTra.Controllers
         }
   
         [HttpDelete]
-        [APIKeyRequired(VariableName = "apiKey")]
+        // Order 1 runs this filter inside HandleExceptions, so its refusals become the reply too.
+        [APIKeyRequired(VariableName = "apiKey", Order = 1)]
         [HandleExceptions]
         public ActionResult Delete(long id, String apiKey)
         {
