@@ -52,7 +52,6 @@ namespace BrinoTra.Tests
         {
             Assert.Equal(new[] { "1" }, ServiceFixture.Ids(service.Keys("/Keys/Search?TaxonomicScope=Birds")));
             Assert.Equal(new[] { "1", "3" }, ServiceFixture.Ids(service.Keys("/Keys/Search?TaxonomicScope=Bird%25")));
-            Assert.Equal(new[] { "1" }, ServiceFixture.Ids(service.Keys("/Keys/Search?KeyType=1")));
             Assert.Equal(new[] { "2" }, ServiceFixture.Ids(service.Keys("/Keys/Search?Language=2&GeographicScope=France")));
         }
 

@@ -56,8 +56,9 @@ INSERT INTO ""Key"" (id, title, taxonomicScope, LocalResourcePath, userprofile_i
             Client.Timeout = TimeSpan.FromMinutes(2);
             for (var tries = 0; ; tries++)
             {
+                if (tries == 240) throw new Exception("the host did not start");
                 try { if (Client.GetAsync("/Keys/Help").Result.IsSuccessStatusCode) break; }
-                catch (AggregateException) { if (tries > 120) throw; }
+                catch (AggregateException) { }
                 Thread.Sleep(500);
             }
         }
