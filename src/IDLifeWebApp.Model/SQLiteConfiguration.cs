@@ -15,7 +15,6 @@ namespace IDLifeWebApp.Model
         public SQLiteConfiguration()
         {
             SetProviderFactory("System.Data.SQLite", SQLiteFactory.Instance);
-            SetProviderFactory("System.Data.SQLite.EF6", SQLiteProviderFactory.Instance);
             SetProviderServices("System.Data.SQLite", (DbProviderServices)SQLiteProviderFactory.Instance.GetService(typeof(DbProviderServices)));
             SetProviderFactoryResolver(new SQLiteFactoryResolver());
         }
